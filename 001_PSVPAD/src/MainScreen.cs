@@ -96,9 +96,15 @@ namespace PSVPAD
             // The server must listen on TCP port 3000.
             IPEndPoint serverEndPoint = new IPEndPoint(ip, 3000);
 
-            // Connect errors are not caught here; a refused or unreachable address throws out of
-            // the button handler.
-            AppMain.client.Connect(serverEndPoint);
+            // A refused or unreachable address is caught here and leaves Connected as it was.
+            try
+            {
+                AppMain.client.Connect(serverEndPoint);
+            }
+            catch (SocketException)
+            {
+                return;
+            }
 
             // Set only after Connect returns, so the frame loop never sends on an unconnected
             // client.
