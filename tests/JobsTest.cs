@@ -4,8 +4,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using PadServer;
 using Xunit;
 
@@ -133,7 +136,12 @@ namespace PSVPAD.Tests
 			part.Enter ("127.0.0.1");
 			part.TapConnect ();
 			Assert.True (part.Connected ());
-			part.Disconnect ();
+
+			// Connect again with no address: the connection is dropped, not kept on a new client.
+			part.Enter ("pc");
+			part.TapConnect ();
+			Assert.False (part.Connected ());
+			part.Frame ();
 		}
 
 		[Theory, InlineData ("001"), InlineData ("002")]
@@ -146,16 +154,29 @@ namespace PSVPAD.Tests
 			while (Printed.TryTake (out _)) {
 			}
 
-			part.Type ("pad Cross Up", "stick 0.5 -0.25 0 1", "touch 100 100", "touch 103 98");
-			string expected = "ALX=0.5 ALY=-0.25 ARY=1 ARX=0 T=0 S=0 C=0 Cr=8 L=0 R=0 Left=0 Right=0 Up=256 Down=0 ST=0 SE=0 TX=3 TY=-2";
+			// A finger put down moves nothing in its first frame, after launch or after a lift.
+			part.Type ("pad Cross Up", "stick 0.5 -0.25 0 1", "touch 100 100", "touch 103 98", "up", "touch 300 200", "touch 305 201", "up");
+			string controls = "ALX=0.5 ALY=-0.25 ARY=1 ARX=0 T=0 S=0 C=0 Cr=8 L=0 R=0 Left=0 Right=0 Up=256 Down=0 ST=0 SE=0 ";
 			var frames = new List<string> ();
 			part.RunUntil (() => {
 				while (Printed.TryTake (out string line))
 					frames.Add (line);
-				return frames.Contains (expected);
+				return frames.Contains (controls + "TX=5 TY=1");
 			});
 			part.Disconnect ();
-			Assert.Contains (expected, frames);
+			Assert.Equal (new[] { "TX=0 TY=0", "TX=3 TY=-2", "TX=0 TY=0", "TX=5 TY=1" },
+				frames.Where (line => line.StartsWith (controls)).Select (line => line.Substring (controls.Length)));
+
+			// A server that answers nothing (a listener that never accepts) costs each value its
+			// 50 ms; once it goes away the part drops the connection and runs on.
+			using var silent = new TcpListener (IPAddress.Parse ("127.0.0.3"), 3000);
+			silent.Start ();
+			part.Enter ("127.0.0.3");
+			part.TapConnect ();
+			Assert.True (Task.Run (part.Frame).Wait (TimeSpan.FromSeconds (20)));
+			silent.Stop ();
+			part.Frame ();
+			Assert.False (part.Connected ());
 		}
 	}
 }

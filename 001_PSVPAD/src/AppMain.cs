@@ -35,9 +35,11 @@ namespace PSVPAD
         private static int timeout = 50;      //Number of milliseconds to try communicating with server
 
         /// <summary>
-        /// Starts at (0,0), so the first touch after launch reports its whole position as motion.
+        /// Taken from the touch itself when a finger is put down, so a new touch reports no motion
+        /// in its first frame.
         /// </summary>
         private static Vector2 previousPos = new Vector2(0.0f, 0.0f);   // Previous position of touchpad so relative motion can be sent
+        private static bool touching = false;   // Whether a finger was on the touchpad in the last frame sent
 
         private static List<TouchData> touchData;
 
@@ -114,7 +116,8 @@ namespace PSVPAD
             try
             {
                 // A Read that throws counts as a failed acknowledgement rather than ending the
-                // app.
+                // app, and so does no reply within the retry window.
+                clientStream.ReadTimeout = timeout;
                 bytesRead = clientStream.Read(message, 0, 4096);
             }
             catch
@@ -178,7 +181,15 @@ namespace PSVPAD
             // frame's touch list.
             if (AppMain.Connected)
             {
-                SendControlsToServer();
+                // A connection the server closed or reset ends here; the user can connect again.
+                try
+                {
+                    SendControlsToServer();
+                }
+                catch (Exception e) when (e is System.IO.IOException || e is InvalidOperationException)
+                {
+                    Connected = false;
+                }
             }
             
             // Must run before SendControlsToServer is first called, or touchData is still null
@@ -252,6 +263,13 @@ namespace PSVPAD
             // Only the first touch point counts; extra fingers are ignored.
             if (touchData.Count > 0)        // Only send DX and DY if finger currently on touchpad
             {
+                if (!touching)                                  // Finger just put down: no motion yet
+                {
+                    previousPos.X = touchData[0].X;
+                    previousPos.Y = touchData[0].Y;
+                }
+                touching = true;
+
                 // Worked example: with previousPos (100,50) and a touch at (103,48), this sends TX
                 // 3 and TY -2.
                 float dX = touchData[0].X - previousPos.X;      // Change in x coord since last frame
@@ -269,6 +287,7 @@ namespace PSVPAD
             }
             else                                // Otherwise send 0 for dX and dY (so cursor stays still)
             {
+                touching = false;
                 SendData("TX");
                 SendData(0.0f);
 

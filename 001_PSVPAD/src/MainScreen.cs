@@ -83,8 +83,10 @@ namespace PSVPAD
 
         private void ConnectToServer (object sender, TouchEventArgs e)
         {
-            // A new client replaces any earlier one even if the address fails to parse; Connected
-            // keeps its old value in that case.
+            // Any earlier connection is closed and dropped first, so an address that fails to parse
+            // or connect leaves the part unconnected.
+            AppMain.Connected = false;
+            AppMain.client?.Close();
             AppMain.client = new TcpClient();
             IPAddress ip;
             // Non-address text such as the prefilled "192.168.1." is rejected here, and nothing is
@@ -96,7 +98,7 @@ namespace PSVPAD
             // The server must listen on TCP port 3000.
             IPEndPoint serverEndPoint = new IPEndPoint(ip, 3000);
 
-            // A refused or unreachable address is caught here and leaves Connected as it was.
+            // A refused or unreachable address is caught here and leaves Connected false.
             try
             {
                 AppMain.client.Connect(serverEndPoint);

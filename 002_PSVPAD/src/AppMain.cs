@@ -24,6 +24,7 @@ namespace PSVPAD
 		static ASCIIEncoding encoder = new ASCIIEncoding ();
 		static int timeout = 50;
 		static Vector2 previousPos = new Vector2(0, 0);
+		static bool touching = false;
 		static List<TouchData> touchData;
 
 		public static void Main (string[] args)
@@ -79,8 +80,9 @@ namespace PSVPAD
 		public static bool CheckServerOk (NetworkStream clientStream)
 		{
 			try {
-				// A read that throws counts as no acknowledgement, so the caller sends the value
-				// again while its time budget lasts.
+				// A read that throws, or gets no reply within the budget, counts as no
+				// acknowledgement, so the caller sends the value again while its time budget lasts.
+				clientStream.ReadTimeout = timeout;
 				bytesRead = clientStream.Read (message, 0, 4096);
 			} catch {
 			
@@ -125,7 +127,12 @@ namespace PSVPAD
 			if (Connected) {
 				// Sending uses touchData from the previous frame, because it is refreshed only
 				// after this call.
-				SendControlsToServer ();
+				// A connection the server closed or reset ends here; the user can connect again.
+				try {
+					SendControlsToServer ();
+				} catch (Exception e) when (e is System.IO.IOException || e is InvalidOperationException) {
+					Connected = false;
+				}
 			}
 			touchData = Touch.GetData (0);
 			UISystem.Update (touchData);
@@ -194,8 +201,12 @@ namespace PSVPAD
 			//TouchDetect
 			if (touchData.Count > 0) {
 				// Only the first touch is used; deltas are taken from the last recorded position,
-				// so the first touch after a release jumps by the distance from where the previous
-				// touch ended.
+				// which a finger just put down sets to where it lands, so it moves nothing yet.
+				if (!touching) {
+					previousPos.X = touchData [0].X;
+					previousPos.Y = touchData [0].Y;
+				}
+				touching = true;
 				float changeX = touchData[0].X - previousPos.X;
 				float changeY = touchData[0].Y - previousPos.Y;
 				previousPos.X = touchData [0].X;
@@ -206,6 +217,7 @@ namespace PSVPAD
 				SendData ("TY");
 				SendData (changeY);
 			} else {
+				touching = false;
 				//don't move mouse
 				SendData ("TX");
 				// With no touch, zero movement is still sent so the server receives the same

@@ -81,8 +81,10 @@ namespace PSVPAD
 		}
 		private void ConnectToServer(object sender, TouchEventArgs e)
 		{
-			// A new client replaces any earlier one before the address is checked, so a failed
-			// attempt still discards the previous client object.
+			// Any earlier connection is closed and dropped before the address is checked, so a
+			// failed attempt leaves the part unconnected.
+			AppMain.Connected = false;
+			AppMain.client?.Close ();
 			AppMain.client = new TcpClient ();
 			IPAddress address;
 			// Text that does not parse as an address returns silently without setting Connected.
@@ -94,7 +96,7 @@ namespace PSVPAD
 
 			try {
 				// Connect blocks the UI thread until it succeeds or throws; on failure Connected
-				// stays as it was.
+				// stays false.
 				AppMain.client.Connect (serverEndPoint);
 			} catch (SocketException) {
 				return;
