@@ -66,11 +66,11 @@ namespace PSVPAD
 			// Tapping Connect starts a blocking connect on the UI thread; the frame loop waits
 			// until it returns or throws.
 			Connectbtn.ButtonAction += ConnectToServer;
-			((ContainerWidget)this.RootWidget).AddChildLast (Background);
-			((ContainerWidget)this.RootWidget).AddChildLast (BusyIndicator);
-			((ContainerWidget)this.RootWidget).AddChildLast (IP);
-			((ContainerWidget)this.RootWidget).AddChildLast (IP_Text);
-			((ContainerWidget)this.RootWidget).AddChildLast (Connectbtn);
+			this.RootWidget.AddChildLast (Background);
+			this.RootWidget.AddChildLast (BusyIndicator);
+			this.RootWidget.AddChildLast (IP);
+			this.RootWidget.AddChildLast (IP_Text);
+			this.RootWidget.AddChildLast (Connectbtn);
 			// onShowing hides the field and button, and onShown brings them in with an effect, so
 			// they only appear once the scene is shown.
 			this.Showing += onShowing;
@@ -122,25 +122,25 @@ namespace PSVPAD
 					this.DesignHeight = 960;
 					this.Background.SetPosition	(363.0f, 52.0f);
 					this.Background.SetSize	(200.0f, 200.0f);
-					this.Background.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.Background.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.Background.Visible = true;
 					this.BusyIndicator.SetPosition	(449.0f, 259.0f);
 					this.BusyIndicator.SetSize	(48.0f, 48.0f);
-					this.BusyIndicator.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.BusyIndicator.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.BusyIndicator.Visible = true;
 					// A negative x places part of the field off the left edge of the portrait
 					// design area.
 					this.IP.SetPosition	(-75.0f, 28.0f);
 					this.IP.SetSize	(360.0f, 56.0f);
-					this.IP.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.IP.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.IP.Visible = true;
 					this.IP_Text.SetPosition	(25.0f, 28.0f);
 					this.IP_Text.SetSize	(214.0f, 36.0f);
-					this.IP_Text.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.IP_Text.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.IP_Text.Visible = true;
 					this.Connectbtn.SetPosition	(496.0f, 18.0f);
 					this.Connectbtn.SetSize	(214.0f, 56.0f);
-					this.Connectbtn.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.Connectbtn.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.Connectbtn.Visible = true;
 					break;
 				default:
@@ -150,23 +150,23 @@ namespace PSVPAD
 					// (1,1).
 					this.Background.SetPosition	(1.0f, 1.0f);
 					this.Background.SetSize	(959.0f, 543.0f);
-					this.Background.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.Background.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.Background.Visible = true;
 					this.BusyIndicator.SetPosition	(455.0f, 235.0f);
 					this.BusyIndicator.SetSize	(48.0f, 48.0f);
-					this.BusyIndicator.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.BusyIndicator.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.BusyIndicator.Visible = true;
 					this.IP.SetPosition	(276.0f, 28.0f);
 					this.IP.SetSize	(178.0f, 56.0f);
-					this.IP.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.IP.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.IP.Visible = true;
 					this.IP_Text.SetPosition	(24.0f, 38.0f);
 					this.IP_Text.SetSize	(214.0f, 36.0f);
-					this.IP_Text.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.IP_Text.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.IP_Text.Visible = true;
 					this.Connectbtn.SetPosition	(482.0f, 28.0f);
 					this.Connectbtn.SetSize	(214.0f, 56.0f);
-					this.Connectbtn.Anchors = (Anchors) (Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width);
+					this.Connectbtn.Anchors = Anchors.Top | Anchors.Height | Anchors.Left | Anchors.Width;
 					this.Connectbtn.Visible = true;
 					break;
 			}

@@ -162,40 +162,40 @@ namespace PSVPAD
 			SendData ("T");
 			// The masked bit is sent as its own numeric value, not 1, so a pressed button arrives
 			// as the flag's value and a released one as 0.
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Triangle));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Triangle));
 
 			SendData ("S");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Square));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Square));
 
 			SendData ("C");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Circle));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Circle));
 
 			SendData ("Cr");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Cross));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Cross));
 
 			SendData ("L");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.L));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.L));
 
 			SendData ("R");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.R));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.R));
 
 			SendData ("Left");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Left));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Left));
 
 			SendData ("Right");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Right));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Right));
 
 			SendData ("Up");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Up));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Up));
 
 			SendData ("Down");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Down));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Down));
 
 			SendData ("ST");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Start));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Start));
 
 			SendData ("SE");
-			SendData ((float)((uint)gamePadData.Buttons & (uint)GamePadButtons.Select));
+			SendData ((float)(gamePadData.Buttons & GamePadButtons.Select));
 
 
 			//TouchDetect
