@@ -88,10 +88,9 @@ namespace PSVPAD
 			
 				return false;
 			}
-			string OK = encoder.GetString (message, 0, bytesRead);
 			// Only a reply of exactly the two bytes "OK" in one read is accepted; extra or split
 			// bytes count as failure.
-			if (OK == "OK") {
+			if (encoder.GetString (message, 0, bytesRead) == "OK") {
 				return true;
 			} else {
 				return false;

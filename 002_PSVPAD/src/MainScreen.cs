@@ -239,18 +239,14 @@ namespace PSVPAD
 			{
 			case LayoutOrientation.Vertical:
 				{
-					var effect1 = new BunjeeJumpEffect {Widget = IP};
-					effect1.Start();
-					var effect2 = new BunjeeJumpEffect {Widget = Connectbtn};
-					effect2.Start();
+					new BunjeeJumpEffect {Widget = IP}.Start();
+					new BunjeeJumpEffect {Widget = Connectbtn}.Start();
 				}
 				break;
 			default:
 				{
-					var effect1 = new BunjeeJumpEffect {Widget = IP};
-					effect1.Start();
-					var effect2 = new BunjeeJumpEffect {Widget = Connectbtn};
-					effect2.Start();
+					new BunjeeJumpEffect {Widget = IP}.Start();
+					new BunjeeJumpEffect {Widget = Connectbtn}.Start();
 				}
 				break;
 			}
