@@ -118,7 +118,7 @@ namespace PSVPAD
                 // A Read that throws counts as a failed acknowledgement rather than ending the
                 // app, and so does no reply within the retry window.
                 clientStream.ReadTimeout = timeout;
-                bytesRead = clientStream.Read(message, 0, 4096);
+                bytesRead = clientStream.Read(message, 0, message.Length);
             }
             catch
             {

@@ -83,7 +83,7 @@ namespace PSVPAD
 				// A read that throws, or gets no reply within the budget, counts as no
 				// acknowledgement, so the caller sends the value again while its time budget lasts.
 				clientStream.ReadTimeout = timeout;
-				bytesRead = clientStream.Read (message, 0, 4096);
+				bytesRead = clientStream.Read (message, 0, message.Length);
 			} catch {
 			
 				return false;
