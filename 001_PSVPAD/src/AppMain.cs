@@ -61,8 +61,8 @@ namespace PSVPAD
         {
             graphics = new GraphicsContext();
             UISystem.Initialize(graphics);
-            var MainScreen = new MainScreen();
-            UISystem.SetScene(MainScreen);
+            var scene = new MainScreen();
+            UISystem.SetScene(scene);
 
             ConnectToServer();
         }
