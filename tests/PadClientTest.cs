@@ -15,11 +15,11 @@ using Xunit;
 namespace PSVPAD.Tests
 {
 	/// <summary>
-	/// Runs each part's jobs as its Main does (Initialize, then frames of CheckEvents, Update and
+	/// Runs each part as its Main does (Initialize, then frames of CheckEvents, Update and
 	/// Render), driven by the SDK stand-in's input lines, against the pad server stand-in on port
 	/// 3000. The tests run one after another, as they share that port.
 	/// </summary>
-	public class JobsTest
+	public class PadClientTest
 	{
 		/// <summary>
 		/// One part: what its standard input and output are, and what the tests read of AppMain.
@@ -101,7 +101,7 @@ namespace PSVPAD.Tests
 
 		static readonly BlockingCollection<string> Printed = new BlockingCollection<string> ();
 
-		static JobsTest ()
+		static PadClientTest ()
 		{
 			TcpListener listener = Server.Listen ();
 			new Thread (() => Server.Serve (listener, Printed.Add)) { IsBackground = true }.Start ();
